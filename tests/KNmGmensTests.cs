@@ -105,6 +105,9 @@ namespace Tests
             object parametros = "p";
             bd.AS_Execute("dspCargos", "DELETE", ref parametros, ref ownerData);
             Assert.StartsWith("AS_Execute(\"dspCargos\", \"DELETE\", \"p\"", (string)parametros);
+            // After a drop the delta is not sent again: it may already have been applied.
+            Soltar();
+            Assert.Throws<COMException>(() => bd.AS_ApplyUpdates("dspEmpleados", new byte[] { 1 }, 0, out errorCount, ref ownerData));
         }
 
         [Fact]
@@ -132,6 +135,9 @@ namespace Tests
             Assert.Equal(1, bd.EjecutarSQL(new object[] { "UPDATE t SET c = 1" }, out dataOut, out error));
             Assert.Equal(new object[] { "EjecutarSQL([\"UPDATE t SET c = 1\"])" }, (object[])dataOut);
             Assert.Equal("", error);
+            // After a drop the statement is not run again: it may already have run.
+            Soltar();
+            Assert.Throws<COMException>(() => bd.EjecutarSQL(new object[] { "UPDATE t SET c = 1" }, out dataOut, out error));
         }
 
         [Fact]

@@ -18,7 +18,7 @@ namespace KNmGmensBD
     {
         /// <summary>
         /// This is replaced on every Set_Appserver call, so a reconnect swaps the channel under all
-        /// later calls. The old channel is not closed here.
+        /// later calls. The old channel is aborted there.
         /// </summary>
         private IDataBridgeService com;
 
@@ -68,6 +68,8 @@ namespace KNmGmensBD
             g_valueB = valueB;
             ServiceWrapper<IDataBridgeService> _WebService = new ServiceWrapper<IDataBridgeService>(valueA, valueB);
 
+            if (com != null)
+                ((IClientChannel)com).Abort();
             com = _WebService.Channel;
         }
 
@@ -76,9 +78,9 @@ namespace KNmGmensBD
         #region MIDAS
 
         /// <summary>
-        /// The retry after a communication error or timeout sends the same delta again. If the
-        /// first attempt reached the server before the link failed, the updates may be applied
-        /// twice. A failure in the retry is not wrapped as a COM error.
+        /// After a communication error or timeout the session is rebuilt, but the same delta is not
+        /// sent again: the first attempt may have reached the server before the link failed, so
+        /// the caller gets a COM error. A failure in the reconnect is not wrapped as a COM error.
         /// </summary>
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
@@ -99,21 +101,15 @@ namespace KNmGmensBD
             {
                 throw new System.Runtime.InteropServices.COMException(e.Message);
             }
-            catch (CommunicationException)
+            catch (CommunicationException e)
             {
                 InicializaServer();
-                r_vObject = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (r_vObject == null)
-                    return DBNull.Value;
-                return r_vObject;
+                throw new System.Runtime.InteropServices.COMException(e.GetType().FullName + e.Message);
             }
-            catch (TimeoutException)
+            catch (TimeoutException e)
             {
                 InicializaServer();
-                r_vObject = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (r_vObject == null)
-                    return DBNull.Value;
-                return r_vObject;
+                throw new System.Runtime.InteropServices.COMException(e.GetType().FullName + e.Message);
             }
             catch (Exception e)
             {
@@ -540,9 +536,9 @@ namespace KNmGmensBD
         {
             try
             {
-                // On a communication error or timeout, the statement is sent again after
-                // reconnecting. A statement that already ran on the server before the link failed
-                // may run twice.
+                // On a communication error or timeout, the session is rebuilt but the statement is
+                // not sent again, because it may already have run on the server before the link
+                // failed.
                 object[] m_dataIn = (object[])pDataIN;
                 object[] m_dataOut;
                 int ret = com.EjecutarSQL(m_dataIn, out m_dataOut, out pStError);
@@ -553,25 +549,15 @@ namespace KNmGmensBD
             {
                 throw new System.Runtime.InteropServices.COMException(e.Message);
             }
-            catch (CommunicationException)
+            catch (CommunicationException e)
             {
                 InicializaServer();
-
-                object[] m_dataIn = (object[])pDataIN;
-                object[] m_dataOut;
-                int ret = com.EjecutarSQL(m_dataIn, out m_dataOut, out pStError);
-                pDataOUT = m_dataOut;
-                return ret;
+                throw new System.Runtime.InteropServices.COMException(e.GetType().FullName + "  " + e.Message);
             }
-            catch (TimeoutException)
+            catch (TimeoutException e)
             {
                 InicializaServer();
-
-                object[] m_dataIn = (object[])pDataIN;
-                object[] m_dataOut;
-                int ret = com.EjecutarSQL(m_dataIn, out m_dataOut, out pStError);
-                pDataOUT = m_dataOut;
-                return ret;
+                throw new System.Runtime.InteropServices.COMException(e.GetType().FullName + "  " + e.Message);
             }
             catch (Exception e)
             {
