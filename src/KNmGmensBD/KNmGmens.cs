@@ -485,8 +485,7 @@ namespace KNmGmensBD
             try
             {
                 object[] m_dataIn = (object[])pDataIN;
-                int ret = com.GenerarRMT(m_dataIn);
-                return ret;
+                return com.GenerarRMT(m_dataIn);
             }
             catch (FaultException e)
             {
