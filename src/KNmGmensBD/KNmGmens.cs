@@ -29,8 +29,8 @@ namespace KNmGmensBD
         private object g_data_in;
         private object g_data_out;
         private string g_Txterror;
-        private string g_valueA;
-        private string g_valueB;
+        private string g_host;
+        private string g_port;
 
         /// <summary>
         /// This is appended to the COM error text when a call gives up after a timeout or a dropped
@@ -48,7 +48,7 @@ namespace KNmGmensBD
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
             // A result of 1 is treated as a failed login. ProgramLogin returns 0 on a
             // communication error or timeout, so a reconnect that fails for network reasons does
             // not throw here. The retried call that follows then meets the error itself.
@@ -63,8 +63,8 @@ namespace KNmGmensBD
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_host = valueA;
+            g_port = valueB;
             ServiceWrapper<IDataBridgeService> _WebService = new ServiceWrapper<IDataBridgeService>(valueA, valueB);
 
             if (com != null)

@@ -8,12 +8,9 @@ namespace KactusDiscovery
     /// </summary>
     public class ServiceWrapper<T>
     {
-        /// <summary>
-        /// valueA is the host name or address of the application server and valueB its port.
-        /// </summary>
-        public ServiceWrapper(string valueA, string valueB)
+        public ServiceWrapper(string host, string port)
         {
-            ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/"));
+            ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), new EndpointAddress("net.tcp://" + host + ":" + port + "/"));
             Channel = factory.CreateChannel();
         }
 
