@@ -22,7 +22,7 @@ namespace KNmGmensBD
         private IDataBridgeService com;
 
         /// <summary>
-        /// These four fields hold the last login payload and the last connection arguments.
+        /// These fields hold the last login payload and the last connection arguments.
         /// InicializaServer replays them after a dropped session, so they must be set before any
         /// reconnect can work.
         /// </summary>
@@ -206,7 +206,7 @@ namespace KNmGmensBD
             }
             catch (TimeoutException e)
             {
-                // Unlike AS_GetRecords and AS_ApplyUpdates, this call does not retry after a
+                // Unlike AS_GetRecords and AS_ApplyUpdates, this call does not reconnect after a
                 // timeout. It reports the session-expired message instead.
                 throw new System.Runtime.InteropServices.COMException(e.GetType().FullName + this.Message);
             }
